@@ -197,7 +197,7 @@ public class MainWindow : Gtk.Window
 	{
 		// Each profile lives in its own folder under the app data path, named after the profile.
 		// Only a new PlayerProfile is built here; nothing is read until Load is called.
-		string path = Path.Combine(FileUtils.AppDataPath, name);
+		string path = System.IO.Path.Combine(FileUtils.AppDataPath, name);
 		profile = new PlayerProfile(name, path);
 	}
 
@@ -314,7 +314,7 @@ public class MainWindow : Gtk.Window
 				fc.Destroy();
 				if (response == Gtk.ResponseType.Accept) 
 				{
-					if (Path.GetFileName(filename) == "reactions.txt") 
+					if (System.IO.Path.GetFileName(filename) == "reactions.txt") 
 					{
 						success = NewProfile ();
 						if (success) 
@@ -394,7 +394,7 @@ public class MainWindow : Gtk.Window
 		do
 		{
 			id++;
-			fileName = Path.Combine(mydocs, string.Format("DesertPaintLab_{0}.png", id));
+			fileName = System.IO.Path.Combine(mydocs, string.Format("DesertPaintLab_{0}.png", id));
 
 		}
 		while (File.Exists(fileName));
@@ -507,7 +507,7 @@ public class MainWindow : Gtk.Window
 		{
 			string filename = fc.Filename;
 			string folder = fc.CurrentFolder;
-			profile.SaveToPP(Path.Combine(folder, filename));
+			profile.SaveToPP(System.IO.Path.Combine(folder, filename));
 		}
 		fc.Destroy();
 	}
@@ -552,7 +552,7 @@ public class MainWindow : Gtk.Window
 		{
 			string filename = fc.Filename;
 			string folder = fc.CurrentFolder;
-			string fullPath = Path.Combine(folder, filename);
+			string fullPath = System.IO.Path.Combine(folder, filename);
 
 			// Check file existence
 			if (File.Exists(fullPath))
@@ -595,7 +595,7 @@ public class MainWindow : Gtk.Window
 			string fullPath = filename;
 			if (folder != null)
 			{
-				fullPath = Path.Combine(folder, filename);
+				fullPath = System.IO.Path.Combine(folder, filename);
 			}
 				
 			// Importing always replaces the currently open profile. Its whole folder is deleted
@@ -649,7 +649,7 @@ public class MainWindow : Gtk.Window
 		{
 			string filename = fc.Filename;
 			string folder = fc.CurrentFolder;
-			profile.ExportWikiRecipes(Path.Combine(folder, filename));
+			profile.ExportWikiRecipes(System.IO.Path.Combine(folder, filename));
 		}
 		fc.Destroy();
 	}
