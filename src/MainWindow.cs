@@ -7,7 +7,7 @@ public class MainWindow : Gtk.Window
 {
 	private const string APP_VERSION = "1.7.15";
 
-	bool unsavedData = false;
+	bool unsavedData { get { return captureView != null && captureView.UnsavedData; } }
 	bool shouldShutDown = false;
 	public bool ShouldShutDown
 	{
@@ -227,8 +227,8 @@ public class MainWindow : Gtk.Window
 			// See if profile already exists
 			foreach (var s in profileList) 
 			{
-				// This is an exact, case-sensitive match against the folder names collected at
-				// startup.
+				// This is an exact, case-sensitive match against the profile folder names, those
+				// found at startup and those made since.
 				if (s.Equals (profileWindow.ProfileName)) 
 				{
 					var failMsg = new Gtk.MessageDialog (this,
@@ -249,6 +249,8 @@ public class MainWindow : Gtk.Window
 
 				// Try to initialize the newly selected profile
 				result = profile.Initialize ();
+				if (result)
+					profileList.Add (profileWindow.ProfileName);
 				if (!result) 
 				{
 					var failMsg = new Gtk.MessageDialog (this,
@@ -283,7 +285,7 @@ public class MainWindow : Gtk.Window
 			string selectedProfile = profileWindow.SelectedProfile;
 
 			// Check result
-			if (response == Gtk.ResponseType.Ok && selectedProfile.Length > 0)
+			if (response == Gtk.ResponseType.Ok && !string.IsNullOrEmpty (selectedProfile))
 			{
 				SetProfileName (selectedProfile);
 				success = true;
@@ -449,7 +451,7 @@ public class MainWindow : Gtk.Window
 		profileWindow.Destroy ();
 
 		// Check result
-		if (response == Gtk.ResponseType.Ok) 
+		if (response == Gtk.ResponseType.Ok && !string.IsNullOrEmpty (profileWindow.SelectedProfile)) 
 		{
 			SetProfileName (profileWindow.SelectedProfile);
 			success = true;
