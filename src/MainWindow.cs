@@ -150,7 +150,7 @@ public class MainWindow : Gtk.Window
 		// Only the unsavedData flag is checked. Without it, exit goes ahead with no prompt.
 		if (unsavedData) 
 		{
-			var message = new Gtk.MessageDialog (this, Gtk.DialogFlags.Modal, Gtk.MessageType.Warning, Gtk.ButtonsType.OkCancel, "Your last reaction was unsaved." +
+			var message = new Gtk.MessageDialog (this, Gtk.DialogFlags.Modal, Gtk.MessageType.Warning, Gtk.ButtonsType.OkCancel, "Your last reaction was unsaved. " +
 				"Are you sure you want to quit?");
 			Gtk.ResponseType response = (Gtk.ResponseType)message.Run ();
 			message.Destroy ();
@@ -360,12 +360,12 @@ public class MainWindow : Gtk.Window
 		if (ConfirmedExit()) 
 		{
 			// RetVal true stops GTK from destroying the window by default; the application quits
-			// on its own instead. Returning false lets the close go ahead without quitting.
+			// on its own instead. A cancelled exit keeps the window open.
 			a.RetVal = true;
 			Gtk.Application.Quit();
 		}
 		else
-			a.RetVal = false;
+			a.RetVal = true;
 	}
 
 	// Debug
@@ -412,7 +412,7 @@ public class MainWindow : Gtk.Window
 				Gtk.DialogFlags.Modal,
 				Gtk.MessageType.Warning,
 				Gtk.ButtonsType.OkCancel,
-				"Your last reaction was unsaved." +
+				"Your last reaction was unsaved. " +
 				"Are you sure you want to lose your changes?");
 			Gtk.ResponseType response = (Gtk.ResponseType)pauseUpdates.Run ();
 			pauseUpdates.Destroy ();

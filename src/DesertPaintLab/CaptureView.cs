@@ -190,12 +190,7 @@ namespace DesertPaintLab
 		{
 			if (pending == null || !recordEnabled)
 				return;
-			try {
-				ReactionRecorder.Instance.RecordReaction (profile, Reagent1, Reagent2, pending);
-			} catch (System.Exception ex) {
-				statusLabel.Text = "Could not save the reaction: " + ex.Message;
-				return;
-			}
+			ReactionRecorder.Instance.RecordReaction (profile, Reagent1, Reagent2, pending);
 			pending = null;
 			recordButton.Sensitive = false;
 			statusLabel.Text = "The reaction of " + Reagent1.Name + " then " + Reagent2.Name + " is recorded.";
