@@ -111,6 +111,22 @@ public class MainWindowTests
 	}
 
 	[Fact]
+	public void FirstRunImportsPracticalPaintReactions ()
+	{
+		Init ();
+		dataHome = Path.Combine (Path.GetTempPath (), "dpl-window-" + Guid.NewGuid ());
+		Environment.SetEnvironmentVariable ("XDG_CONFIG_HOME", dataHome);
+		string pp = Path.Combine (dataHome, "pp");
+		Directory.CreateDirectory (pp);
+		File.WriteAllText (Path.Combine (pp, "reactions.txt"), "Carrot | Clay | G | 4 | -6\n");
+		Answer (Preferences (1000), On<FirstRunDialog> (d => d.Respond (Gtk.ResponseType.Accept)), Choose (Path.Combine (pp, "reactions.txt")), Name ("Imported"));
+		new Window ().Run (window => {
+			Assert.Equal ("Desert Paint Lab - Imported", window.Title);
+			Assert.Equal (new[] { "Carrot Clay 0 4 0", "Clay Carrot 0 -6 0" }, File.ReadAllLines (ProfileFile ("Imported", "dp_reactions.txt")));
+		});
+	}
+
+	[Fact]
 	public void MenuProfilesKnowEveryProfile ()
 	{
 		StartNew ("One").Run (window => {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DesertPaintLab;
 using Xunit;
 using static TestEnv;
@@ -96,5 +97,41 @@ public class ViewTests
 		view.AddIngredient ();
 		Assert.Equal ("176,104,32", view.colorLabel.Text);
 		Assert.Equal ("Missing reactions: Clay Carrot", view.missingLabel.Text);
+	}
+
+	[Fact]
+	public void GeneratorFilesNearestRecipesAndSkipsUnrecordedPairs ()
+	{
+		PlayerProfile profile = NewProfile ("generator");
+		profile.SetReaction (R ("Carrot"), R ("Clay"), new Reaction (10, 0, -5));
+		RecipeGeneratorView view = new RecipeGeneratorView (profile);
+		int found = view.Generate (new[] { "Carrot", "Clay", "Copper" }, null);
+		List<KeyValuePair<string, string>> missing = new List<KeyValuePair<string, string>> ();
+		int mixes = 0;
+		foreach (KeyValuePair<string, PaintRecipe> entry in profile.Recipes)
+		{
+			if (entry.Value.Ingredients.Count == 0)
+				continue;
+			Assert.Equal (entry.Key, Palette.FindNearest (entry.Value.ReactedColor));
+			Assert.False (entry.Value.CheckMissingReactions (ref missing));
+			Assert.Equal (entry.Value.ReactedColor.ToString (), profile.RibbonRecipes [entry.Key].ReactedColor.ToString ());
+			Assert.Equal (50u, profile.RibbonRecipes [entry.Key].Concentration);
+			mixes += entry.Value.Ingredients.Count > 1 ? 1 : 0;
+		}
+		Assert.Equal (found, profile.RecipeCount);
+		Assert.True (mixes > 0);
+
+		PlayerProfile loaded = new PlayerProfile ("generator", profile.Directory);
+		Assert.True (loaded.Load ());
+		view.Profile = loaded;
+		Assert.Equal ("Paint recipes: " + found, view.recipeCountLabel.Text);
+
+		string status = null;
+		view.SetStatus += (sender, args) => status = ((StatusUpdateEventArgs)args).Status;
+		foreach (Gtk.CheckButton check in view.ingredientChecks.Values)
+			check.Active = false;
+		view.startButton.Click ();
+		Assert.Equal ("No ingredients allowed: nothing found", status);
+		Assert.Equal (found, loaded.RecipeCount);
 	}
 }

@@ -185,7 +185,7 @@ namespace DesertPaintLab
 				{
 					PaintRecipe recipe = new PaintRecipe { Reactions = profile.Reactions };
 					foreach (Reagent reagent in chosen)
-						recipe.AddReagent (reagent.PracticalPaintName, 1);
+						recipe.AddReagent (reagent.Name, 1);
 					Mix (recipe, 0, PaintRecipe.PAINT_RECIPE_MIN_CONCENTRATION);
 					return;
 				}
