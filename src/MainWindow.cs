@@ -312,7 +312,7 @@ public class MainWindow : Gtk.Window
 					Gtk.FileChooserAction.Open, Gtk.Stock.Cancel, Gtk.ResponseType.Cancel, Gtk.Stock.Open, Gtk.ResponseType.Accept);
 				response = (Gtk.ResponseType)fc.Run();
 				string filename = fc.Filename;
-				string folder = fc.CurrentFolder;
+				string folder = System.IO.Path.GetDirectoryName (filename);
 				fc.Destroy();
 				if (response == Gtk.ResponseType.Accept) 
 				{
@@ -508,7 +508,7 @@ public class MainWindow : Gtk.Window
 		if (response == Gtk.ResponseType.Accept) 
 		{
 			string filename = fc.Filename;
-			string folder = fc.CurrentFolder;
+			string folder = fc.CurrentFolder ?? "";
 			profile.SaveToPP(System.IO.Path.Combine(folder, filename));
 		}
 		fc.Destroy();
@@ -553,7 +553,7 @@ public class MainWindow : Gtk.Window
 		if (response == Gtk.ResponseType.Accept) 
 		{
 			string filename = fc.Filename;
-			string folder = fc.CurrentFolder;
+			string folder = fc.CurrentFolder ?? "";
 			string fullPath = System.IO.Path.Combine(folder, filename);
 
 			// Check file existence
@@ -650,7 +650,7 @@ public class MainWindow : Gtk.Window
 		if (response == Gtk.ResponseType.Accept) 
 		{
 			string filename = fc.Filename;
-			string folder = fc.CurrentFolder;
+			string folder = fc.CurrentFolder ?? "";
 			profile.ExportWikiRecipes(System.IO.Path.Combine(folder, filename));
 		}
 		fc.Destroy();
