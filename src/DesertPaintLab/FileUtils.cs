@@ -15,26 +15,25 @@ namespace DesertPaintLab
 			}
 		}
 
-		public static string FindApplicationResourceFile (string name)
+		private static string Find (string name, Func<string, bool> exists)
 		{
 			foreach (string dir in new string[] { AppDataPath, AppDomain.CurrentDomain.BaseDirectory })
 			{
 				string path = Path.Combine (dir, name);
-				if (File.Exists (path))
+				if (exists (path))
 					return path;
 			}
 			return null;
 		}
 
+		public static string FindApplicationResourceFile (string name)
+		{
+			return Find (name, File.Exists);
+		}
+
 		public static string FindApplicationResourceDirectory (string name)
 		{
-			foreach (string dir in new string[] { AppDataPath, AppDomain.CurrentDomain.BaseDirectory })
-			{
-				string path = Path.Combine (dir, name);
-				if (Directory.Exists (path))
-					return path;
-			}
-			return null;
+			return Find (name, Directory.Exists);
 		}
 	}
 }
