@@ -64,10 +64,4 @@ static class TestEnv
 			return true;
 		};
 	}
-
-	public static int Pending {
-		get {
-			return steps.Count;
-		}
-	}
 }

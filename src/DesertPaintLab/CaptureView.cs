@@ -143,11 +143,8 @@ namespace DesertPaintLab
 
 		protected virtual void OnCapture (object sender, System.EventArgs e)
 		{
-			Refresh ();
-			if (Expected == null)
-				return;
 			PaintColor found = null;
-			if (screenBuffer != null) {
+			if (Expected != null && screenBuffer != null) {
 				// Grab the whole screen, as far as both the screen and the buffer reach.
 				Gdk.Window root = Gdk.Global.DefaultRootWindow;
 				int w, h;

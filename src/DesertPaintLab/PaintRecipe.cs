@@ -98,7 +98,7 @@ namespace DesertPaintLab
 				{
 					for (int j = i + 1; j < ingredients.Count; ++j)
 					{
-						Reaction reaction = Reactions.Find (ReagentManager.GetReagent (ingredients [i].name), ReagentManager.GetReagent (ingredients [j].name));
+						Reaction reaction = PairReaction (i, j);
 						if (reaction != null) {
 							r += reaction.Red;
 							g += reaction.Green;
@@ -108,6 +108,11 @@ namespace DesertPaintLab
 				}
 				return new PaintColor ((byte)Math.Max (0, Math.Min (255, r)), (byte)Math.Max (0, Math.Min (255, g)), (byte)Math.Max (0, Math.Min (255, b)));
 			}
+		}
+
+		private Reaction PairReaction (int earlier, int later)
+		{
+			return Reactions.Find (ReagentManager.GetReagent (ingredients [earlier].name), ReagentManager.GetReagent (ingredients [later].name));
 		}
 
 		/// <summary>
@@ -120,7 +125,7 @@ namespace DesertPaintLab
 			{
 				for (int j = i + 1; j < ingredients.Count; ++j)
 				{
-					if (Reactions == null || Reactions.Find (ReagentManager.GetReagent (ingredients [i].name), ReagentManager.GetReagent (ingredients [j].name)) == null)
+					if (Reactions == null || PairReaction (i, j) == null)
 						missing.Add (new KeyValuePair<string, string> (ingredients [i].name, ingredients [j].name));
 				}
 			}

@@ -96,7 +96,7 @@ namespace DesertPaintLab
 			missingLabel.Text = (parts.Count == 0) ? "" : "Missing reactions: " + string.Join (", ", parts);
 		}
 
-		internal void OnAddClicked (object sender, EventArgs e)
+		protected void OnAddClicked (object sender, EventArgs e)
 		{
 			AddIngredient();
 		}
