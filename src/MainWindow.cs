@@ -9,6 +9,7 @@ public class MainWindow : Gtk.Window
 
 	bool unsavedData { get { return captureView != null && captureView.UnsavedData; } }
 	bool shouldShutDown = false;
+	bool generatorRunning = false;
 	public bool ShouldShutDown
 	{
 		get { return shouldShutDown; }
@@ -84,7 +85,8 @@ public class MainWindow : Gtk.Window
 			var failMsg = new Gtk.MessageDialog(this, Gtk.DialogFlags.Modal, Gtk.MessageType.Error, Gtk.ButtonsType.Close, "Failed to find colors.txt file. Please check your installation.");
 			failMsg.Run();
 			failMsg.Destroy();
-			Gtk.Application.Quit();
+			shouldShutDown = true;
+			return;
 		}
 
 		// Load colors or fail out
@@ -97,7 +99,8 @@ public class MainWindow : Gtk.Window
 			var failMsg = new Gtk.MessageDialog(this, Gtk.DialogFlags.Modal, Gtk.MessageType.Error, Gtk.ButtonsType.Close, "Failed to find ingredients.txt file. Please check your installation.");
 			failMsg.Run();
 			failMsg.Destroy();
-			Gtk.Application.Quit();
+			shouldShutDown = true;
+			return;
 		}
 
 		// Load reagents or fail out
@@ -174,6 +177,7 @@ public class MainWindow : Gtk.Window
 	{
 		// While the generator runs, the profile must not be replaced under it, so every action
 		// that swaps the profile is disabled and recording is paused.
+		generatorRunning = true;
 		NewProfileAction.Sensitive = false;
 		OpenProfileAction.Sensitive = false;
 		ImportProfileAction.Sensitive = false;
@@ -184,6 +188,7 @@ public class MainWindow : Gtk.Window
 	}
 	protected void OnGeneratorStopped(object sender, EventArgs args)
 	{
+		generatorRunning = false;
 		NewProfileAction.Sensitive = true;
 		OpenProfileAction.Sensitive = true;
 		ImportProfileAction.Sensitive = true;
@@ -696,10 +701,10 @@ public class MainWindow : Gtk.Window
 		}
 		CheckResize ();
 
-		// Leaving the generator view makes profile switching available again.
-		NewProfileAction.Sensitive = true;
-		OpenProfileAction.Sensitive = true;
-		ImportProfileAction.Sensitive = true;
+		// Leaving the generator view makes profile switching available again, unless it still runs.
+		NewProfileAction.Sensitive = !generatorRunning;
+		OpenProfileAction.Sensitive = !generatorRunning;
+		ImportProfileAction.Sensitive = !generatorRunning;
 	}
 
 	protected void OnSelectRecipeGeneratorView(object sender, EventArgs e)
@@ -768,9 +773,9 @@ public class MainWindow : Gtk.Window
 		}
 		CheckResize ();
 
-		NewProfileAction.Sensitive = true;
-		OpenProfileAction.Sensitive = true;
-		ImportProfileAction.Sensitive = true;
+		NewProfileAction.Sensitive = !generatorRunning;
+		OpenProfileAction.Sensitive = !generatorRunning;
+		ImportProfileAction.Sensitive = !generatorRunning;
 	}
 
 	// Preferences

@@ -23,6 +23,7 @@ public class MainWindowTests
 		public void ScreenshotMenu () { OnDebugScreenshot (null, EventArgs.Empty); }
 		public void ReactionStatusMenu () { OnShowReactionStatus (null, EventArgs.Empty); }
 		public void ExitMenu () { OnMenuExit (null, EventArgs.Empty); }
+		public T Field<T> (string name) { return (T)typeof (MainWindow).GetField (name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (this); }
 	}
 
 	static string dataHome;
@@ -243,6 +244,24 @@ public class MainWindowTests
 			Assert.DoesNotContain ("Carrot + Clay", Rows (status.missingStore));
 			Assert.Contains ("Clay + Carrot", Rows (status.missingStore));
 			status.Destroy ();
+		});
+	}
+
+	[Fact]
+	public void ProfileStaysLockedWhileTheGeneratorRunsInAnyView ()
+	{
+		StartNew ("Busy").Run (window => {
+			Gtk.Action open = window.Field<Gtk.Action> ("OpenProfileAction");
+			RecipeGeneratorView generator = window.Field<RecipeGeneratorView> ("generatorView");
+			window.Field<Gtk.RadioAction> ("RecipeGeneratorAction").Activate ();
+			generator.startButton.Click ();
+			window.Field<Gtk.RadioAction> ("SimulatorAction").Activate ();
+			Assert.False (open.Sensitive);
+			window.Field<Gtk.RadioAction> ("CaptureAction").Activate ();
+			Assert.False (open.Sensitive);
+			while (generator.stopButton.Sensitive)
+				Gtk.Application.RunIteration ();
+			Assert.True (open.Sensitive);
 		});
 	}
 
