@@ -54,8 +54,7 @@ namespace DesertPaintLab
 			this.buttonCancel.UseStock = true;
 			this.buttonCancel.UseUnderline = true;
 			this.buttonCancel.Label = "gtk-cancel";
-			// -6 is ResponseType.Cancel.
-			this.AddActionWidget (this.buttonCancel, -6);
+			this.AddActionWidget (this.buttonCancel, global::Gtk.ResponseType.Cancel);
 			global::Gtk.ButtonBox.ButtonBoxChild w4 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w3 [this.buttonCancel]));
 			w4.Expand = false;
 			w4.Fill = false;
@@ -66,8 +65,8 @@ namespace DesertPaintLab
 			this.buttonImport.Name = "buttonImport";
 			this.buttonImport.UseUnderline = true;
 			this.buttonImport.Label = "Import reactions.txt";
-			// -3 is ResponseType.Accept; a caller should treat Accept as the import choice.
-			this.AddActionWidget (this.buttonImport, -3);
+			// A caller should treat Accept as the import choice.
+			this.AddActionWidget (this.buttonImport, global::Gtk.ResponseType.Accept);
 			global::Gtk.ButtonBox.ButtonBoxChild w5 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w3 [this.buttonImport]));
 			w5.Position = 1;
 			w5.Expand = false;
@@ -78,9 +77,9 @@ namespace DesertPaintLab
 			this.buttonNew.Name = "buttonNew";
 			this.buttonNew.UseUnderline = true;
 			this.buttonNew.Label = "New Profile";
-			// -5 is ResponseType.Ok and means a new profile. Unlike the other two buttons, this
-			// one cannot become the default.
-			this.AddActionWidget (this.buttonNew, -5);
+			// Ok means a new profile. Unlike the other two buttons, this one cannot become the
+			// default.
+			this.AddActionWidget (this.buttonNew, global::Gtk.ResponseType.Ok);
 			global::Gtk.ButtonBox.ButtonBoxChild w6 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w3 [this.buttonNew]));
 			w6.Position = 2;
 			w6.Expand = false;

@@ -76,7 +76,7 @@ namespace DesertPaintLab
 			this.buttonCancel.UseStock = true;
 			this.buttonCancel.UseUnderline = true;
 			this.buttonCancel.Label = "gtk-cancel";
-			this.AddActionWidget (this.buttonCancel, -6);
+			this.AddActionWidget (this.buttonCancel, global::Gtk.ResponseType.Cancel);
 			global::Gtk.ButtonBox.ButtonBoxChild w5 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w4 [this.buttonCancel]));
 			w5.Expand = false;
 			w5.Fill = false;
@@ -89,7 +89,7 @@ namespace DesertPaintLab
 			this.buttonOk.UseUnderline = true;
 			this.buttonOk.Label = "gtk-ok";
 			this.buttonOk.Sensitive = false;
-			this.AddActionWidget (this.buttonOk, -5);
+			this.AddActionWidget (this.buttonOk, global::Gtk.ResponseType.Ok);
 			global::Gtk.ButtonBox.ButtonBoxChild w6 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w4 [this.buttonOk]));
 			w6.Position = 1;
 			w6.Expand = false;

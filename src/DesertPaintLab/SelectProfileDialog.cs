@@ -130,8 +130,7 @@ namespace DesertPaintLab
 			this.buttonCancel.UseStock = true;
 			this.buttonCancel.UseUnderline = true;
 			this.buttonCancel.Label = "gtk-cancel";
-			// -6 is ResponseType.Cancel.
-			this.AddActionWidget (this.buttonCancel, -6);
+			this.AddActionWidget (this.buttonCancel, global::Gtk.ResponseType.Cancel);
 			global::Gtk.ButtonBox.ButtonBoxChild w11 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w10 [this.buttonCancel]));
 			w11.Expand = false;
 			w11.Fill = false;
@@ -141,9 +140,8 @@ namespace DesertPaintLab
 			this.buttonNew.Name = "button56";
 			this.buttonNew.UseUnderline = true;
 			this.buttonNew.Label = "New Profile";
-			// -3 is ResponseType.Accept; a caller should treat Accept as the request for a new
-			// profile.
-			this.AddActionWidget (this.buttonNew, -3);
+			// A caller should treat Accept as the request for a new profile.
+			this.AddActionWidget (this.buttonNew, global::Gtk.ResponseType.Accept);
 			global::Gtk.ButtonBox.ButtonBoxChild w12 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w10 [this.buttonNew]));
 			w12.Position = 1;
 			w12.Expand = false;
@@ -156,8 +154,8 @@ namespace DesertPaintLab
 			this.buttonOk.UseStock = true;
 			this.buttonOk.UseUnderline = true;
 			this.buttonOk.Label = "gtk-ok";
-			// -5 is ResponseType.Ok; SelectedProfile should be read after this response.
-			this.AddActionWidget (this.buttonOk, -5);
+			// SelectedProfile should be read after the Ok response.
+			this.AddActionWidget (this.buttonOk, global::Gtk.ResponseType.Ok);
 			global::Gtk.ButtonBox.ButtonBoxChild w13 = ((global::Gtk.ButtonBox.ButtonBoxChild)(w10 [this.buttonOk]));
 			w13.Position = 2;
 			w13.Expand = false;
