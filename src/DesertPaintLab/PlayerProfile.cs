@@ -418,17 +418,17 @@ namespace DesertPaintLab
 				{
 					while ((line = reader.ReadLine()) != null)
 					{
-						string[] species = line.Split (' ');
+						string[] entries = line.Split (' ');
 						// Lines without exactly five space-separated fields are skipped. A
 						// non-numeric colour field makes Int32.Parse throw, which aborts the load
 						// partway through; the finally block still closes the file.
-						if (species.Length == 5)
+						if (entries.Length == 5)
 						{
-							Reagent reagent1 = ReagentManager.GetReagent (species [0].Trim());
-							Reagent reagent2 = ReagentManager.GetReagent (species [1].Trim());
-							Reaction reaction = new Reaction (Int32.Parse (species [2].Trim()),
-							                                  Int32.Parse (species [3].Trim()),
-							                                  Int32.Parse (species [4].Trim()));
+							Reagent reagent1 = ReagentManager.GetReagent (entries [0].Trim());
+							Reagent reagent2 = ReagentManager.GetReagent (entries [1].Trim());
+							Reaction reaction = new Reaction (Int32.Parse (entries [2].Trim()),
+							                                  Int32.Parse (entries [3].Trim()),
+							                                  Int32.Parse (entries [4].Trim()));
 							reactions.Set (reagent1, reagent2, reaction);
 						}
 					}
@@ -616,12 +616,11 @@ namespace DesertPaintLab
 
 		/// <summary>
 		/// Returns hue, saturation and brightness packed into Red, Green and Blue, each scaled to
-		/// 0–255. Despite its name, v holds d / cmax, which is saturation; brightness is cmax. Pure
-		/// red (255,0,0) gives (0,255,255).
+		/// 0–255. Pure red (255,0,0) gives (0,255,255).
 		/// </summary>
 		public static PaintColor RgbToHsv (PaintColor color)
 		{
-			float h = 0, v = 0;
+			float h = 0, s = 0;
 			float r = color.Red / 255f, g = color.Green / 255f, b = color.Blue / 255f;
 			float cmax = Math.Max (Math.Max (r, g), b);
 			float cmin = Math.Min (Math.Min (r, g), b);
@@ -648,11 +647,11 @@ namespace DesertPaintLab
 
 			if (cmax == 0)
 			{
-				v = 0;
+				s = 0;
 			}
 			else
 			{
-				v = d / cmax;
+				s = d / cmax;
 			}
 
 			// These checks keep h in [0, 1), so h * 255 fits in a byte.
@@ -661,7 +660,7 @@ namespace DesertPaintLab
 			if (h >= 1)
 				h = 0;
 
-			return new PaintColor ((byte)(h * 255), (byte)(v * 255), (byte)(cmax * 255));
+			return new PaintColor ((byte)(h * 255), (byte)(s * 255), (byte)(cmax * 255));
 		}
 
 		/// <summary>
@@ -670,7 +669,7 @@ namespace DesertPaintLab
 		/// </summary>
 		public void ExportWikiFormat (TextWriter writer, SortedDictionary<string, PaintRecipe> recipeDict)
 		{
-			List<KeyValuePair<string, string>> missingRecipe = new List<KeyValuePair<string, string>>();
+			List<KeyValuePair<string, string>> missingReactions = new List<KeyValuePair<string, string>>();
 			using (writer)
 			{
 				// Output table header
@@ -706,7 +705,7 @@ namespace DesertPaintLab
 					lineData += " || ";
 					// Relies on every palette colour having an entry, which the constructor sets
 					// up. Otherwise recipe would be null here.
-					if (recipe.CheckMissingReactions (ref missingRecipe))
+					if (recipe.CheckMissingReactions (ref missingReactions))
 					{
 						lineData += "Y";
 					}
