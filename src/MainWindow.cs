@@ -413,14 +413,14 @@ public class MainWindow : Gtk.Window
 		// Confirm possible unsaved data
 		if (unsavedData) 
 		{
-			var pauseUpdates = new Gtk.MessageDialog (this,
+			var confirmMsg = new Gtk.MessageDialog (this,
 				Gtk.DialogFlags.Modal,
 				Gtk.MessageType.Warning,
 				Gtk.ButtonsType.OkCancel,
 				"Your last reaction was unsaved. " +
 				"Are you sure you want to lose your changes?");
-			Gtk.ResponseType response = (Gtk.ResponseType)pauseUpdates.Run ();
-			pauseUpdates.Destroy ();
+			Gtk.ResponseType response = (Gtk.ResponseType)confirmMsg.Run ();
+			confirmMsg.Destroy ();
 			if (response != Gtk.ResponseType.Ok)
 				return;
 		}
@@ -650,7 +650,7 @@ public class MainWindow : Gtk.Window
 	protected void OnExportRecipeListToWiki(object sender, EventArgs e)
 	{
 		var fc = new Gtk.FileChooserDialog("Select destination file.", 
-			Toplevel as Gtk.Window, Gtk.FileChooserAction.Save, Gtk.Stock.Cancel, Gtk.ResponseType.Cancel, Gtk.Stock.Save, Gtk.ResponseType.Accept);
+			this, Gtk.FileChooserAction.Save, Gtk.Stock.Cancel, Gtk.ResponseType.Cancel, Gtk.Stock.Save, Gtk.ResponseType.Accept);
 		Gtk.ResponseType response = (Gtk.ResponseType)fc.Run();
 		if (response == Gtk.ResponseType.Accept) 
 		{
@@ -785,11 +785,10 @@ public class MainWindow : Gtk.Window
 		// Screen dimensions
 		int x, y;
 		rootWindow.GetSize(out x, out y);
-		int screenWidth = x;
-		int screenHeight = y;
-		// The initial values are only used if AppSettings.Get does not overwrite them.
-		int gamePixelWidth = 1;
-		int interfaceSizeInt = 1;
+		int screenWidth;
+		int screenHeight;
+		int gamePixelWidth;
+		int interfaceSizeInt;
 		AppSettings.Get ("ScreenWidth", out screenWidth, x);
 		AppSettings.Get ("ScreenHeight", out screenHeight, y);
 		AppSettings.Get ("PixelMultiplier", out gamePixelWidth, 1);
@@ -809,7 +808,7 @@ public class MainWindow : Gtk.Window
 		checkWindow.InterfaceSize = interfaceSize;
 		// The response is not checked; the values are read back and saved whichever button closed
 		// the dialog.
-		Gtk.ResponseType check = (Gtk.ResponseType)checkWindow.Run();
+		checkWindow.Run();
 		// The minimums are 640x480 and a multiplier of 1. For example, a width of 600 entered in
 		// the dialog is saved as 640. After the dialog, the multiplier has no upper limit.
 		screenWidth = Math.Max(640, checkWindow.ScreenWidth);
@@ -836,15 +835,6 @@ public class MainWindow : Gtk.Window
 	protected void OnPreferences (object sender, EventArgs e)
 	{
 		ShowPreferencesDialog ();
-
-		// Update capture view
-		int x, y;
-		AppSettings.Get ("ScreenWidth", out x, 1920);
-		AppSettings.Get ("ScreenHeight", out y, 1080);
-		int multiplier;
-		AppSettings.Get ("PixelMultiplier", out multiplier, 1);
-		int interfaceSize;
-		AppSettings.Get ("InterfaceSize", out interfaceSize, 1);
 
 		// ShowPreferencesDialog replaced screenBuffer, so the capture view must switch to the new
 		// one or it will keep capturing into the old size.
