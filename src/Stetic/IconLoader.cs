@@ -26,12 +26,12 @@ namespace Stetic {
 					return LoadIcon (widget, "gtk-missing-image", size);
 				Pixmap pm = new Pixmap (Gdk.Screen.Default.RootWindow, w, w);
 				Gdk.GC gc = new Gdk.GC (pm);
-				gc.RgbFgColor = new Gdk.Color ((byte) 255, (byte) 255, (byte) 255);
+				gc.RgbFgColor = new Gdk.Color (255, 255, 255);
 				pm.DrawRectangle (gc, true, 0, 0, w, w);
-				gc.RgbFgColor = new Gdk.Color ((byte) 0, (byte) 0, (byte) 0);
+				gc.RgbFgColor = new Gdk.Color (0, 0, 0);
 				pm.DrawRectangle (gc, false, 0, 0, w - 1, w - 1);
 				gc.SetLineAttributes (3, LineStyle.Solid, CapStyle.Round, JoinStyle.Round);
-				gc.RgbFgColor = new Gdk.Color ((byte) 255, (byte) 0, (byte) 0);
+				gc.RgbFgColor = new Gdk.Color (255, 0, 0);
 				pm.DrawLine (gc, w / 4, w / 4, w - 1 - w / 4, w - 1 - w / 4);
 				pm.DrawLine (gc, w - 1 - w / 4, w / 4, w / 4, w - 1 - w / 4);
 				return Gdk.Pixbuf.FromDrawable (pm, pm.Colormap, 0, 0, 0, 0, w, w);
