@@ -137,7 +137,7 @@ namespace DesertPaintLab
 			// Container child dialog1_ActionArea.Gtk.ButtonBox+ButtonBoxChild
 			this.buttonNew = new global::Gtk.Button();
 			this.buttonNew.CanFocus = true;
-			this.buttonNew.Name = "button56";
+			this.buttonNew.Name = "buttonNew";
 			this.buttonNew.UseUnderline = true;
 			this.buttonNew.Label = "New Profile";
 			// A caller should treat Accept as the request for a new profile.
